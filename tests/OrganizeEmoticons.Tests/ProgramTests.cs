@@ -16,8 +16,8 @@ namespace OrganizeEmoticons.Tests
     /// </summary>
     public class ProgramTests : IDisposable
     {
-        // One emoticon of each set, in no order; "Jordan Wink" has a meme image but goes with
-        // Jordan, since name checks come before image checks.
+        // Every set in no order, memes and Jordan with two each so that sorting by text shows;
+        // "Jordan Wink" has a meme image but goes with Jordan, since name checks come first.
         private const string Defs =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<emoticons>\n" +
             "\t<emoticon defaultKey=\":z\" image=\"meme_z.png\" text=\"Zed\" order=\"1\">\n\t\t<alt>:z</alt>\n\t</emoticon>\n" +
