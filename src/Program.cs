@@ -71,6 +71,12 @@ namespace OrganizeEmoticons
                                             break;
                                     }
                                 }
+                                // A self-closing emoticon has no end tag, so it is kept here.
+                                xmlRead.MoveToElement();
+                                if (xmlRead.IsEmptyElement)
+                                {
+                                    emoticons.Add(em);
+                                }
                             }
                             break;
 
@@ -87,7 +93,7 @@ namespace OrganizeEmoticons
                         case XmlNodeType.EndElement:
                             if (xmlRead.Name.Equals("emoticon"))
                             {
-                                // An emoticon element is only kept once its end tag is reached.
+                                // An emoticon element with children is kept once its end tag is reached.
                                 emoticons.Add(em);
                             }
                             break;

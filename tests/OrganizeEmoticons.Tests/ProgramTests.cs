@@ -17,12 +17,13 @@ namespace OrganizeEmoticons.Tests
     public class ProgramTests : IDisposable
     {
         // Every set in no order, memes and Jordan with two each so that sorting by text shows;
-        // "Jordan Wink" has a meme image but goes with Jordan, since name checks come first.
+        // "Jordan Wink" has a meme image but goes with Jordan, since name checks come first;
+        // "Other" is self-closing, with no alt.
         private const string Defs =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<emoticons>\n" +
             "\t<emoticon defaultKey=\":z\" image=\"meme_z.png\" text=\"Zed\" order=\"1\">\n\t\t<alt>:z</alt>\n\t</emoticon>\n" +
             "\t<emoticon defaultKey=\";j\" image=\"meme_wink.png\" text=\"Jordan Wink\" order=\"2\">\n\t\t<alt>;j</alt>\n\t</emoticon>\n" +
-            "\t<emoticon defaultKey=\":o\" image=\"other.png\" text=\"Other\" order=\"3\">\n\t\t<alt>:o</alt>\n\t</emoticon>\n" +
+            "\t<emoticon defaultKey=\":o\" image=\"other.png\" text=\"Other\" order=\"3\" />\n" +
             "\t<emoticon defaultKey=\":p\" image=\"priya.png\" text=\"Priya Smile\" order=\"4\">\n\t\t<alt>:p</alt>\n\t</emoticon>\n" +
             "\t<emoticon defaultKey=\":d\" image=\"gif_dance.gif\" text=\"Dance\" order=\"5\">\n\t\t<alt>:d</alt>\n\t</emoticon>\n" +
             "\t<emoticon defaultKey=\":c\" image=\"timecard_in.png\" text=\"Clock\" order=\"6\">\n\t\t<alt>:c</alt>\n\t</emoticon>\n" +
